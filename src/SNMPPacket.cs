@@ -129,15 +129,14 @@ namespace DG {
             byte[] bIndex = SNMPInteger(Index);
             byte[] bOID = SNMPObjectID(ObjectID);
             byte[] bNull = SNMPNull();
-            // The two outer sequence headers are sized at 2 bytes each here, so the whole message
-            // must stay under 128 bytes for the short length form to hold.
-            byte[] bPacket = new byte[8 + bVersion.Length + bCommunity.Length + bRequestID.Length + bError.Length + bIndex.Length + bOID.Length + bNull.Length];
-            byte[] bPacketSeq = SNMPSequence((long)SnmpType.Sequence, bPacket.Length - 2);
-            // 6 covers the 2-byte varbind list and varbind headers plus the 2-byte null; it must
-            // match what is copied below.
-            byte[] bPDUSeq = SNMPSequence((int)PacketType, 6 + bRequestID.Length + bError.Length + bIndex.Length + bOID.Length);
-            byte[] bVarBindList = SNMPSequence((int)SnmpType.Sequence, 4 + bOID.Length);
-            byte[] bVarBind = SNMPSequence((int)SnmpType.Sequence, 2 + bOID.Length);
+            // Each sequence is sized from what it holds, inner headers included; this must match
+            // what is copied below.
+            byte[] bVarBind = SNMPSequence((int)SnmpType.Sequence, bOID.Length + bNull.Length);
+            byte[] bVarBindList = SNMPSequence((int)SnmpType.Sequence, bVarBind.Length + bOID.Length + bNull.Length);
+            byte[] bPDUSeq = SNMPSequence((int)PacketType, bRequestID.Length + bError.Length + bIndex.Length + bVarBindList.Length + bVarBind.Length + bOID.Length + bNull.Length);
+            int Len = bVersion.Length + bCommunity.Length + bPDUSeq.Length + bRequestID.Length + bError.Length + bIndex.Length + bVarBindList.Length + bVarBind.Length + bOID.Length + bNull.Length;
+            byte[] bPacketSeq = SNMPSequence((long)SnmpType.Sequence, Len);
+            byte[] bPacket = new byte[bPacketSeq.Length + Len];
             int i = 0;
             Buffer.BlockCopy(bPacketSeq, 0, bPacket, i, bPacketSeq.Length); i += bPacketSeq.Length;
             Buffer.BlockCopy(bVersion, 0, bPacket, i, bVersion.Length); i += bVersion.Length;
@@ -157,25 +156,26 @@ namespace DG {
             int i = 0;
             // Bytes are inserted at the front in big-endian order; lengths under 128 stay a single
             // short-form byte.
-            B.Insert(i++, (byte)(Len & 0xFF));
+            B.Insert(0, (byte)(Len & 0xFF)); i++;
             Len >>= 8;
             while (Len != 0) {
-                B.Insert(i++, (byte)(Len & 0xFF));
+                B.Insert(0, (byte)(Len & 0xFF)); i++;
                 Len >>= 8;
             }
-            // Long form: a prefix of 0x80 plus the count of length bytes, e.g. 300 becomes 82 01
-            // 2C.
-            if (i > 1) B.Insert(0, (byte)(B.Count | 0x80));
+            // Long form from 128 up: a prefix of 0x80 plus the count of length bytes, e.g. 300
+            // becomes 82 01 2C.
+            if (i > 1 || (byte)B[0] > 0x7F) B.Insert(0, (byte)(i | 0x80));
         }
 
         private byte[] SNMPInteger(long Val) {
             ArrayList B = new ArrayList();
-            // The do-while always writes at least one byte, so zero encodes as 02 01 00.
+            // The do-while always writes at least one byte, so zero encodes as 02 01 00; it stops
+            // once what is left is the sign of the top byte, so 128 is 00 80 and -1 is FF.
             do {
                 B.Insert(0, (byte)(Val & 0xFF));
                 Val >>= 8;
             }
-            while (Val != 0);
+            while (Val != ((byte)B[0] > 0x7F ? -1 : 0));
             AddSNMPLength(ref B, B.Count);
             byte[] Bytes = new byte[1 + B.Count];
             int i = 0;
@@ -256,7 +256,8 @@ namespace DG {
             if (Packet[Pos++] != (byte)SnmpType.Integer)
                 throw new Exception("ASN.1 Integer expected.");
             int Len = GetSNMPLength(ref Packet, ref Pos);
-            long N = 0;
+            // Two's complement: a high first bit makes the value negative.
+            long N = Packet[Pos] > 0x7F ? -1 : 0;
             for (int i = 0; i < Len; i++) N = (N << 8) + Packet[Pos++];
             return N;
         }
@@ -276,14 +277,14 @@ namespace DG {
                 throw new Exception("ASN.1 String expected.");
             int Len = GetSNMPLength(ref Packet, ref Pos);
             try {
-                // An octet string whose leading bytes read as a year from 1991 to 2019 with a
-                // valid month and day is shown as a date and time.
+                // An octet string of eight bytes or more whose leading bytes read as a year from
+                // 1991 to 2019 with a valid month and day is shown as a date and time.
                 int y = Packet[Pos] * 256 + Packet[Pos + 1];
                 int m = Packet[Pos + 2];
                 int d = Packet[Pos + 3];
                 // Any octet string that happens to match this pattern is also rendered as a date
                 // instead of text.
-                if (y > 1990 && y < 2020 && m < 13 && d < 32) {
+                if (Len >= 8 && y > 1990 && y < 2020 && m < 13 && d < 32) {
                     string ds = y + "-" +
                        (m < 10 ? "0" : "") + m + "-" +
                        (d < 10 ? "0" : "") + d;

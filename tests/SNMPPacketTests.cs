@@ -34,11 +34,27 @@ namespace DG.Tests {
         }
 
         [Fact]
+        public void GetBytesEncodesLongLengthsAndHighBitIntegersThatDecodeBack() {
+            SNMPPacket p = new SNMPPacket();
+            p.PacketType = SnmpType.GetResponsePDU;
+            p.Community = new string('c', 240);
+            p.RequestID = 200;
+            p.ObjectID = "1.3.6";
+            for (int i = 0; i < 300; i++) p.ObjectID += ".1";
+            byte[] b = p.GetBytes();
+            SNMPPacket q = new SNMPPacket(ref b);
+            Assert.Equal(p.Community, q.Community);
+            Assert.Equal(200L, q.RequestID);
+            Assert.Equal(p.ObjectID, q.ObjectID);
+        }
+
+        [Fact]
         public void DecodesIntegerIPAddressAndTimeTicks() {
             SNMPPacket p = Response(0, 0x02, 0x02, 0x01, 0x00);
             Assert.Equal("1.3.6.1.2.1.1.1.0", p.ObjectID);
             Assert.Equal(7L, p.RequestID);
             Assert.Equal(256L, p.Value);
+            Assert.Equal(-2L, Response(0, 0x02, 0x01, 0xFE).Value);
             Assert.Equal("127.0.0.1", Response(0, 0x40, 0x04, 127, 0, 0, 1).Value);
             Assert.Equal(TimeSpan.FromMilliseconds(2560), Response(0, 0x43, 0x02, 0x01, 0x00).Value);
         }
