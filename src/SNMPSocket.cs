@@ -12,9 +12,12 @@ namespace DG {
         public int SocketTimeout = 5000;
 
         /// <summary>
-        /// The socket is closed only when this object is finalized.
+        /// The socket is closed by Close, or else when this object is finalized.
         /// </summary>
         ~SNMPSocket() {
+            if (Socket != null) Socket.Close();
+        }
+        public void Close() {
             if (Socket != null) Socket.Close();
         }
         public SNMPPacket Send(string Host, SNMPPacket SNMP) {

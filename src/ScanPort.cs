@@ -94,6 +94,7 @@ namespace DG {
             _model = mod;
             _status = "Open";
 
+            ep.id = _id;
             ep.ip = _ip;
             ep.model = mod;
 
@@ -117,6 +118,7 @@ namespace DG {
                 byte[] buffer = Encoding.ASCII.GetBytes(data);
 
                 PingReply reply = p.Send(url, timeout, buffer, options);
+                p.Dispose();
 
                 if (reply.Status == IPStatus.Success) {
                     return 1;
@@ -131,10 +133,10 @@ namespace DG {
 
         public static string get_oid(string ip_agent, string oid) {
 
+            SNMPSocket SNMPSock = new SNMPSocket();
             try {
                 string s = "";
 
-                SNMPSocket SNMPSock = new SNMPSocket();
                 SNMPSock.SocketTimeout = Timeout;
 
                 SNMPPacket Pkt = new SNMPPacket();
@@ -149,6 +151,9 @@ namespace DG {
             }
             catch {
                 return "";
+            }
+            finally {
+                SNMPSock.Close();
             }
         }
     }
