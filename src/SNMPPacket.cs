@@ -129,12 +129,12 @@ namespace DG {
             byte[] bIndex = SNMPInteger(Index);
             byte[] bOID = SNMPObjectID(ObjectID);
             byte[] bNull = SNMPNull();
-            // Each sequence is sized from what it holds, inner headers included; this must match
-            // what is copied below.
-            byte[] bVarBind = SNMPSequence((int)SnmpType.Sequence, bOID.Length + bNull.Length);
-            byte[] bVarBindList = SNMPSequence((int)SnmpType.Sequence, bVarBind.Length + bOID.Length + bNull.Length);
-            byte[] bPDUSeq = SNMPSequence((int)PacketType, bRequestID.Length + bError.Length + bIndex.Length + bVarBindList.Length + bVarBind.Length + bOID.Length + bNull.Length);
-            int Len = bVersion.Length + bCommunity.Length + bPDUSeq.Length + bRequestID.Length + bError.Length + bIndex.Length + bVarBindList.Length + bVarBind.Length + bOID.Length + bNull.Length;
+            // Each sequence is sized from what it holds, from the innermost out; Len grows by each
+            // header and by what sits beside it, as copied below.
+            int Len = bOID.Length + bNull.Length;
+            byte[] bVarBind = SNMPSequence((int)SnmpType.Sequence, Len); Len += bVarBind.Length;
+            byte[] bVarBindList = SNMPSequence((int)SnmpType.Sequence, Len); Len += bVarBindList.Length + bRequestID.Length + bError.Length + bIndex.Length;
+            byte[] bPDUSeq = SNMPSequence((int)PacketType, Len); Len += bPDUSeq.Length + bVersion.Length + bCommunity.Length;
             byte[] bPacketSeq = SNMPSequence((long)SnmpType.Sequence, Len);
             byte[] bPacket = new byte[bPacketSeq.Length + Len];
             int i = 0;

@@ -15,7 +15,7 @@ namespace DG {
         /// The socket is closed by Close, or else when this object is finalized.
         /// </summary>
         ~SNMPSocket() {
-            if (Socket != null) Socket.Close();
+            Close();
         }
         public void Close() {
             if (Socket != null) Socket.Close();
