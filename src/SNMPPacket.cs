@@ -179,7 +179,7 @@ namespace DG {
             AddSNMPLength(ref B, B.Count);
             byte[] Bytes = new byte[1 + B.Count];
             int i = 0;
-            Bytes[i++] = 0x02;
+            Bytes[i++] = (byte)SnmpType.Integer;
             for (int j = 0; j < B.Count; j++) Bytes[i++] = (byte)B[j];
             return Bytes;
         }
@@ -191,7 +191,7 @@ namespace DG {
             AddSNMPLength(ref B, Val.Length);
             byte[] Bytes = new byte[1 + B.Count + Val.Length];
             int i = 0;
-            Bytes[i++] = 0x04;
+            Bytes[i++] = (byte)SnmpType.OctetString;
             for (int j = 0; j < B.Count; j++) Bytes[i++] = (byte)B[j];
             Buffer.BlockCopy(Encoding.ASCII.GetBytes(Val), 0, Bytes, i, Val.Length);
             return Bytes;
@@ -199,7 +199,7 @@ namespace DG {
 
         private byte[] SNMPNull() {
             byte[] Bytes = new byte[2];
-            Bytes[0] = 0x05;
+            Bytes[0] = (byte)SnmpType.Null;
             Bytes[1] = 0x00;
             return Bytes;
         }
@@ -214,7 +214,7 @@ namespace DG {
                 int k = Convert.ToInt32(Nums[j]);
                 // Base-128 encoding with the high bit set on every byte but the last, e.g. 300
                 // becomes 82 2C.
-                B.Insert(i, (byte)((k & 0x7F)));
+                B.Insert(i, (byte)(k & 0x7F));
                 k >>= 7;
                 while (k != 0) {
                     B.Insert(i, (byte)((k & 0x7F) | 0x80));
@@ -225,7 +225,7 @@ namespace DG {
             AddSNMPLength(ref B, B.Count);
             byte[] Bytes = new byte[1 + B.Count];
             i = 0;
-            Bytes[i++] = 0x06;
+            Bytes[i++] = (byte)SnmpType.ObjectIdentifier;
             for (int j = 0; j < B.Count; j++) Bytes[i++] = (byte)B[j];
             return Bytes;
         }
