@@ -1,7 +1,6 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
-using System.Text;
 
 namespace DG {
     public class SNMPSocket {
@@ -37,9 +36,8 @@ namespace DG {
             byte[] Buffer = new byte[10240];
             Socket.SendTo(SNMP.GetBytes(), IPEndPoint);
             // Blocks until a reply arrives or SocketTimeout ms elapse, throwing on timeout.
-            int BufferLength = Socket.ReceiveFrom(Buffer, ref EndPoint);
-            SNMP = new SNMPPacket(ref Buffer);
-            return SNMP;
+            Socket.ReceiveFrom(Buffer, ref EndPoint);
+            return new SNMPPacket(ref Buffer);
         }
     }
 }
