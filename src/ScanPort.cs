@@ -65,10 +65,9 @@ namespace DG {
         public void Scan() {
             ePrint ep=new ePrint() ;
             // Hosts that do not answer the ping are never queried over SNMP.
-            int i = Pingf(_ip);
             string mod;
 
-            if (i == 0) {
+            if (Pingf(_ip) == 0) {
                 _status = "Closed";
                 _model = "";
                 return;
@@ -103,7 +102,7 @@ namespace DG {
                 Trace(ref ep);
         }
 
-        int Pingf(string url) {
+        int Pingf(string host) {
             try {
                 Ping p = new Ping();
 
@@ -117,7 +116,7 @@ namespace DG {
                 string data = "aaaaaaaaaaaaaaaaaaaaaaaaaaaaaaaa";
                 byte[] buffer = Encoding.ASCII.GetBytes(data);
 
-                PingReply reply = p.Send(url, timeout, buffer, options);
+                PingReply reply = p.Send(host, timeout, buffer, options);
                 p.Dispose();
 
                 if (reply.Status == IPStatus.Success) {
@@ -135,8 +134,6 @@ namespace DG {
 
             SNMPSocket SNMPSock = new SNMPSocket();
             try {
-                string s = "";
-
                 SNMPSock.SocketTimeout = Timeout;
 
                 SNMPPacket Pkt = new SNMPPacket();
@@ -145,9 +142,7 @@ namespace DG {
                 Pkt.ObjectID = oid;
                 Pkt = SNMPSock.Send(ip_agent, Pkt);
 
-                s = Convert.ToString(Pkt.Value);
-                s = s.Trim();
-                return s;
+                return Convert.ToString(Pkt.Value).Trim();
             }
             catch {
                 return "";
