@@ -64,9 +64,9 @@ namespace DG {
 
         public void Scan() {
             ePrint ep=new ePrint() ;
-            // Hosts that do not answer the ping are never queried over SNMP.
             string mod;
 
+            // Hosts that do not answer the ping are never queried over SNMP.
             if (Pingf(_ip) == 0) {
                 _status = "Closed";
                 _model = "";
